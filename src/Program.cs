@@ -1,0 +1,99 @@
+using System;
+using System.IO.Ports;
+using System.Threading;
+
+namespace ROV
+{
+    class Program
+    {
+        internal static SerialPort serial;
+
+        static void Main(string[] args)
+        {
+            Program program = new Program();
+        }
+
+        public Program()
+        {
+            serial = new SerialPort();
+            displayAvailableConnections();
+            createSerial();
+
+            Thread myThread1 = startReceiveThread();
+
+            Console.WriteLine("Enter the string of data (space separated) to send out");            
+            while (true)
+            {
+                String str = Console.ReadLine();
+                if (str == null || str.Equals("quit"))
+                {
+                    break;
+                }
+
+                String[] arr = str.Split();
+                byte[] data = new byte[arr.Length];
+                for(int i=0;i<arr.Length;i++)
+                {
+                    short temp = Convert.ToInt16(arr[i]);
+                    data[i] = Convert.ToByte(temp);
+                }
+                serial.Write(data, 0, data.Length);
+                serial.WriteLine("");
+            }            
+
+            myThread1.Abort();
+            serial.Close();
+
+            Console.WriteLine("Done (press return)");
+            Console.ReadLine();
+         }    
+
+        private void displayAvailableConnections()
+        {            
+            foreach (string s in SerialPort.GetPortNames())
+            {
+                Console.WriteLine(s);
+            }
+        }
+
+        private void createSerial()
+        {
+            Console.WriteLine("Enter one of the above COM ports");
+            serial.PortName = Console.ReadLine();
+            serial.BaudRate = 9600;
+            serial.Parity = Parity.None;
+            serial.DataBits = 8;
+            serial.StopBits = StopBits.One;
+            serial.Handshake = Handshake.None;
+            serial.DtrEnable = false;
+            serial.NewLine = "\r";
+            serial.ReadTimeout = 500; //0.5 seconds
+            serial.WriteTimeout = 500; //0.5 seconds 
+            Console.WriteLine("opening");
+            serial.Open();
+            Console.WriteLine("opened");
+        }
+
+        private System.Threading.Thread startReceiveThread()
+        {
+            System.Threading.Thread myThread1 = new System.Threading.Thread(new System.Threading.ThreadStart(listen));
+            myThread1.Start();
+            return myThread1;
+        }
+
+        public static void listen()
+        {            
+            while(true)
+            {
+                if (serial.BytesToRead > 0 )
+                {
+                    Console.Write(serial.ReadExisting());                    
+                }
+                else
+                {
+                    System.Threading.Thread.Sleep(1);
+                }
+            }
+        }
+    }
+}
