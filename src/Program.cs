@@ -30,12 +30,20 @@ namespace ROV
                     break;
                 }
 
-                String[] arr = str.Split();
+                String[] arr = str.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                 byte[] data = new byte[arr.Length];
-                for(int i=0;i<arr.Length;i++)
+                try
                 {
-                    short temp = Convert.ToInt16(arr[i]);
-                    data[i] = Convert.ToByte(temp);
+                    for(int i=0;i<arr.Length;i++)
+                    {
+                        short temp = Convert.ToInt16(arr[i]);
+                        data[i] = Convert.ToByte(temp);
+                    }
+                }
+                catch (Exception e) when (e is FormatException || e is OverflowException)
+                {
+                    Console.WriteLine(e.Message);
+                    continue;
                 }
                 serial.Write(data, 0, data.Length);
                 serial.WriteLine("");
