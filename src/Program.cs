@@ -19,7 +19,7 @@ namespace ROV
             displayAvailableConnections();
             createSerial();
 
-            Thread myThread1 = startReceiveThread();
+            Thread receiveThread = startReceiveThread();
 
             Console.WriteLine("Enter the string of data (space separated) to send out");            
             while (true)
@@ -49,7 +49,7 @@ namespace ROV
                 serial.WriteLine("");
             }            
 
-            myThread1.Abort();
+            receiveThread.Abort();
             serial.Close();
 
             Console.WriteLine("Done (press return)");
@@ -84,9 +84,9 @@ namespace ROV
 
         private System.Threading.Thread startReceiveThread()
         {
-            System.Threading.Thread myThread1 = new System.Threading.Thread(new System.Threading.ThreadStart(listen));
-            myThread1.Start();
-            return myThread1;
+            System.Threading.Thread receiveThread = new System.Threading.Thread(new System.Threading.ThreadStart(listen));
+            receiveThread.Start();
+            return receiveThread;
         }
 
         public static void listen()
