@@ -10,7 +10,7 @@ namespace ROV
 
         static void Main(string[] args)
         {
-            Program program = new Program();
+            new Program();
         }
 
         public Program()
